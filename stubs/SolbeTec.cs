@@ -235,15 +235,7 @@ namespace SolbeTec.GUI
 			return gadget;
 		}
 
-		public void AddWindow(Window _window, bool _focus)
-		{
-			Windows.Add(_window);
-			if (_focus)
-			{
-				Focused = _window;
-			}
-		}
-
+		public void AddWindow(Window _window, bool _focus) => Windows.Add(_window);
 		public void SetFocus(Window _window) => Focused = _window;
 		public void PanToGadget(GUIBase _gadget) => PannedTo = _gadget;
 		public DesktopDetails GetDesktopDetails(int _desktopID) => m_masterDesktop;
