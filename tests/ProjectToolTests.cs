@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ProjectTool;
 using SolbeTec;
@@ -44,6 +45,10 @@ public class ProjectToolTests
 	public void Loading_RegistersCommandsAndPreferencesAndAddsTheMenuEntriesOnce()
 	{
 		Assert.Equal(new[] { "open_project_tool", "open_pt_output_view", "yy_popup_project_tool_output" }, PluginManager.Functions.Select(_function => _function.Name));
+		List<GUIBase> menus = Program.Menus.Children.ToList();
+		Program.Menus.Children.Clear();
+		IDE.OnLicenseChanged.Invoke();
+		Program.Menus.Children.AddRange(menus);
 		IDE.OnLicenseChanged.Invoke();
 		Assert.NotNull(PreferencesManager.Get<ProjectToolPreferences>());
 		Assert.Single(Program.Menus.FindGadget<MenuBarEntry>("bar_tools").ContextMenu.Children, _entry => _entry.Name == "Project Tool");

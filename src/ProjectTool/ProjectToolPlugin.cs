@@ -64,7 +64,7 @@ public class ProjectToolPlugin : IPlugin
 				Command.execute("open_project_tool");
 			});
 			// Unload removes the entry by this ID, so the two must stay equal.
-			itchMenu.MenuEntryID = new LayoutID("ProjectTool");
+			itchMenu?.MenuEntryID = new LayoutID("ProjectTool");
 
 			MenuBarEntry? viewMenu = MenuStrip.FindGadget("bar_views") as MenuBarEntry;
 
@@ -73,7 +73,7 @@ public class ProjectToolPlugin : IPlugin
 				Command.execute("popup_project_tool_output");
 			});
 			// Unload removes the entry by this ID, so the two must stay equal.
-			outputMenu.MenuEntryID = new LayoutID("ProjectToolOutput");
+			outputMenu?.MenuEntryID = new LayoutID("ProjectToolOutput");
 		}
 	}
 
