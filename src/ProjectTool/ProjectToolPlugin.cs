@@ -58,13 +58,13 @@ public class ProjectToolPlugin : IPlugin
 
 			MenuBarEntry? toolMenu = MenuStrip.FindGadget("bar_tools") as MenuBarEntry;
 
-			MenuBarEntry? itchMenu = toolMenu?.ContextMenu.AddLocalisedEntry("Project Tool", delegate ()
+			MenuBarEntry? projectToolMenu = toolMenu?.ContextMenu.AddLocalisedEntry("Project Tool", delegate ()
 			{
 				// Must match the command name registered in Initialise.
 				Command.execute("open_project_tool");
 			});
 			// Unload removes the entry by this ID, so the two must stay equal.
-			itchMenu?.MenuEntryID = new LayoutID("ProjectTool");
+			projectToolMenu?.MenuEntryID = new LayoutID("ProjectTool");
 
 			MenuBarEntry? viewMenu = MenuStrip.FindGadget("bar_views") as MenuBarEntry;
 
