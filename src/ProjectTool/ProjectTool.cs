@@ -131,11 +131,11 @@ public class ProjectTool : IProvideIDE, IDisposable, IShortcutContext
 
 		if (mForceVERS0.Checked)
 		{
-			OtherParameters += " FORCEVERS0=" + "TRUE";
+			OtherParameters += " FORCEVERS0=TRUE";
 		}
 
 		// Example: PROJECT SAVE SOURCE="a.yyz" DESTINATION="b.yyp" FORMAT="NOV23" CLEANUP=False.
-		ProjectManager.CallProjectTool("PROJECT SAVE " + source + " " + destination + " " + format + "" + OtherParameters );
+		ProjectManager.CallProjectTool("PROJECT SAVE " + source + " " + destination + " " + format + OtherParameters);
 	}
 #region	Boilerplate cleanup ===============================================
 	//Implementation of IDisposable
